@@ -222,7 +222,7 @@ namespace DSolitaire
         /// <summary>
         /// Adds a new screen to the screen manager.
         /// </summary>
-        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null)
         {
             // The manager is set before LoadContent because screens reach content through
             // ScreenManager.Game.

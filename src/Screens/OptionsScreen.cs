@@ -14,7 +14,7 @@ namespace DSolitaire.Screens
     /// <summary>
     /// Dialog with a sound tick box and three level tick boxes that act as a choose-one group.
     /// </summary>
-    class OptionsScreen : DSolitaire.DialogScreen
+    class OptionsScreen : DialogScreen
     {
 
         private CheckBox _enableSoundCheckBox;
