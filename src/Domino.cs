@@ -14,8 +14,8 @@ namespace DSolitaire
         /// Radians for a quarter, half and three-quarter turn.
         /// </summary>
         public const float Degrees0 = 0f;
-        public const float Degrees90 = 1.5707963f;
-        public const float Degrees180 = 3.1415925f;
+        public const float Degrees90 = MathHelper.PiOver2;
+        public const float Degrees180 = MathHelper.Pi;
         public const float Degrees270 = 4.712389f;
 
         private static Texture2D Background;
