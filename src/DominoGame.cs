@@ -355,10 +355,11 @@ namespace DSolitaire
         private void VerifyUserPass()
         {
             // The player passes only when nothing fits and the boneyard is empty, since otherwise
-            // they must draw. On a pass the computer moves again immediately.
+            // they must draw. On a pass the turn goes to the computer, which moves at once.
             if (Dominoes.Count == 0 && !CanUserPlay())
             {
                 OnUserPass();
+                IsPlayerTurn = false;
                 ComputerPlay();
             }
         }
