@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DSolitaire;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
@@ -38,6 +39,15 @@ namespace DSolitaire.Tests
         {
             var input = new InputState();
             input.Gestures.AddRange(gestures);
+            Top.HandleInput(new GameTime(), input);
+        }
+
+        /// <summary>
+        /// Presses Escape, the phone's Back button, for the top screen.
+        /// </summary>
+        public void Back()
+        {
+            var input = new InputState { CurrentKeyboardState = new KeyboardState(Keys.Escape) };
             Top.HandleInput(new GameTime(), input);
         }
 

@@ -1,5 +1,7 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
+using CarlosAg.Common;
 using DSolitaire.Screens;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -18,6 +20,19 @@ namespace DSolitaire.Tests
             fixture.Frames();
         }
 
+        static object Field(object screen, string name) =>
+            screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+
+        /// <summary>
+        /// Taps the menu button at the point and lets the menu act on it.
+        /// </summary>
+        GameScreen Open(Vector2 button)
+        {
+            fixture.Tap(button);
+            fixture.Frames(2);
+            return fixture.Top;
+        }
+
         [Fact]
         public void StartShowsTheMainMenuWithFiveEntries()
         {
@@ -30,9 +45,74 @@ namespace DSolitaire.Tests
         [Fact]
         public void TapOnDominoOpensTheDominoGame()
         {
-            fixture.Tap(new Vector2(450, 110));
-            fixture.Frames();
-            Assert.IsType<DominoScreen>(fixture.Top);
+            Assert.IsType<DominoScreen>(Open(new Vector2(450, 110)));
+        }
+
+        [Fact]
+        public void OptionsSetSoundAndLevelAndBackClosesThem()
+        {
+            Assert.IsType<OptionsScreen>(Open(new Vector2(700, 110)));
+            try
+            {
+                fixture.Tap(new Vector2(120, 175));
+                Assert.True(AudioManager.Mute);
+                fixture.Tap(new Vector2(120, 375));
+                Assert.Equal(3, Solitaire.Level);
+
+                fixture.Back();
+                Assert.IsType<MainMenuScreen>(fixture.Top);
+                var game = Assert.IsType<DominoScreen>(Open(new Vector2(450, 110))).TheGame;
+                Assert.Equal(3, Field(Field(game, "_computer"), "_level"));
+            }
+            finally
+            {
+                AudioManager.Mute = false;
+                Solitaire.Level = 2;
+            }
+        }
+
+        [Fact]
+        public void LevelBoxesStayOneChoice()
+        {
+            var options = Open(new Vector2(700, 110));
+            bool[] Ticked() => new[] { "_easyCheckBox", "_intermediateCheckBox", "_expertCheckBox" }
+                .Select(name => ((CheckBox)Field(options, name)).Checked).ToArray();
+            try
+            {
+                Assert.Equal(new[] { false, true, false }, Ticked());
+                fixture.Tap(new Vector2(120, 255));
+                Assert.Equal(new[] { true, false, false }, Ticked());
+                Assert.Equal(1, Solitaire.Level);
+                fixture.Tap(new Vector2(120, 255));
+                Assert.Equal(new[] { true, false, false }, Ticked());
+                Assert.Equal(1, Solitaire.Level);
+            }
+            finally
+            {
+                Solitaire.Level = 2;
+            }
+        }
+
+        [Fact]
+        public void HelpTabsChangeThePageAndCloseRemovesTheDialog()
+        {
+            var help = Assert.IsType<InstructionsScreen>(Open(new Vector2(325, 305)));
+            Assert.Equal((byte)0, Field(help, "_index"));
+            fixture.Tap(new Vector2(370, 125));
+            Assert.Equal(Resources.HelpDominoInstructions, Field(help, "_instructions"));
+            fixture.Tap(new Vector2(570, 125));
+            Assert.Equal((byte)2, Field(help, "_index"));
+
+            fixture.Tap(new Vector2(700, 70));
+            Assert.IsType<MainMenuScreen>(fixture.Top);
+        }
+
+        [Fact]
+        public void BackFromAGameShowsTheMenu()
+        {
+            Assert.IsType<SolitaireScreen>(Open(new Vector2(200, 110)));
+            fixture.Back();
+            Assert.IsType<MainMenuScreen>(fixture.Top);
         }
     }
 }
