@@ -17,9 +17,7 @@ namespace DSolitaire.Tests
             this.fixture = fixture;
         }
 
-        static Domino Tile(DominoGame game, int a, int b) =>
-            game.Dominoes.Concat(game.PlayerDominoes).Concat(game.ComputerDominoes).Concat(game.Board)
-                .First(d => d.Number1 == a && d.Number2 == b);
+        static Domino Tile(DominoGame game, int a, int b) => GameFixture.Tile(game, a, b);
 
         static List<Domino> Tiles(DominoGame game, params (int, int)[] numbers) =>
             numbers.Select(n => Tile(game, n.Item1, n.Item2)).ToList();
@@ -54,11 +52,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void TakeSevenPlayATileAndTheComputerAnswers()
         {
-            Solitaire.ShowMenu(fixture.Screens);
-            fixture.Frames();
-            fixture.Tap(new Vector2(450, 110));
-            fixture.Frames();
-            var screen = Assert.IsType<DominoScreen>(fixture.Top);
+            var screen = Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton));
             var game = screen.TheGame;
             for (int i = 0; i < 7; i++)
                 fixture.Tap(game.Dominoes[0].Bounds);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DSolitaire;
 using Microsoft.Xna.Framework;
@@ -25,6 +26,28 @@ namespace DSolitaire.Tests
         public void Dispose() => Game.Dispose();
 
         public GameScreen Top => Screens.GetTopMost();
+
+        public static readonly Vector2 SolitaireButton = new Vector2(200, 110);
+        public static readonly Vector2 DominoButton = new Vector2(450, 110);
+        public static readonly Vector2 OptionsButton = new Vector2(700, 110);
+        public static readonly Vector2 HelpButton = new Vector2(325, 305);
+
+        /// <summary>
+        /// Shows the main menu, taps the button at the point and lets the menu act on it.
+        /// </summary>
+        public GameScreen FromMenu(Vector2 button)
+        {
+            Solitaire.ShowMenu(Screens);
+            Frames();
+            Tap(button);
+            Frames(2);
+            return Top;
+        }
+
+        internal static Domino Tile(BaseDominoGame game, int number1, int number2) =>
+            game.Dominoes.Concat(game.PlayerDominoes).Concat(game.Board)
+                .Concat((game as DominoGame)?.ComputerDominoes ?? new List<Domino>())
+                .First(d => d.Number1 == number1 && d.Number2 == number2);
 
         public void Frames(int count = 1)
         {

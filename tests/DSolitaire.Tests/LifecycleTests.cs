@@ -17,8 +17,6 @@ namespace DSolitaire.Tests
         public LifecycleTests(GameFixture fixture)
         {
             this.fixture = fixture;
-            Solitaire.ShowMenu(fixture.Screens);
-            fixture.Frames();
         }
 
         static string Describe(IEnumerable<Domino> dominoes) =>
@@ -26,13 +24,6 @@ namespace DSolitaire.Tests
 
         static string Describe(BaseDominoGame game) =>
             Describe(game.Dominoes) + "|" + Describe(game.PlayerDominoes) + "|" + Describe(game.Board);
-
-        T NewGame<T>(Vector2 button) where T : GameScreen
-        {
-            fixture.Tap(button);
-            fixture.Frames();
-            return Assert.IsType<T>(fixture.Top);
-        }
 
         [Fact]
         public void ClosingThenLaunchingBringsTheSettingsBack()
@@ -60,7 +51,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void SuspendAndResumeRebuildsASolitaireGame()
         {
-            var screen = NewGame<SolitaireScreen>(new Vector2(200, 110));
+            var screen = Assert.IsType<SolitaireScreen>(fixture.FromMenu(GameFixture.SolitaireButton));
             var game = screen.TheGame;
             for (int i = 0; i < 5; i++)
                 fixture.Tap(game.Dominoes[0].Bounds);
@@ -82,7 +73,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void SuspendAndResumeRebuildsADominoGame()
         {
-            var screen = NewGame<DominoScreen>(new Vector2(450, 110));
+            var screen = Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton));
             var game = screen.TheGame;
             for (int i = 0; i < 7; i++)
                 fixture.Tap(game.Dominoes[0].Bounds);
@@ -102,12 +93,12 @@ namespace DSolitaire.Tests
         [Fact]
         public void AFinishedGameIsNotKept()
         {
-            var screen = NewGame<SolitaireScreen>(new Vector2(200, 110));
+            var screen = Assert.IsType<SolitaireScreen>(fixture.FromMenu(GameFixture.SolitaireButton));
             var game = screen.TheGame;
             foreach (var (a, b) in new[] { (3, 5), (0, 0), (1, 1), (1, 4), (2, 2) })
-                game.Took(SolitaireTests.Tile(game, a, b));
-            game.Shot(SolitaireTests.Tile(game, 3, 5), true);
-            game.Took(SolitaireTests.Tile(game, 4, 4));
+                game.Took(GameFixture.Tile(game, a, b));
+            game.Shot(GameFixture.Tile(game, 3, 5), true);
+            game.Took(GameFixture.Tile(game, 4, 4));
             Assert.True(game.IsOver);
 
             phone.RaiseDeactivated();

@@ -16,26 +16,15 @@ namespace DSolitaire.Tests
         public MenuTests(GameFixture fixture)
         {
             this.fixture = fixture;
-            Solitaire.ShowMenu(fixture.Screens);
-            fixture.Frames();
         }
 
         static object Field(object screen, string name) =>
             screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
 
-        /// <summary>
-        /// Taps the menu button at the point and lets the menu act on it.
-        /// </summary>
-        GameScreen Open(Vector2 button)
-        {
-            fixture.Tap(button);
-            fixture.Frames(2);
-            return fixture.Top;
-        }
-
         [Fact]
         public void StartShowsTheMainMenuWithFiveEntries()
         {
+            Solitaire.ShowMenu(fixture.Screens);
             var menu = Assert.IsType<MainMenuScreen>(fixture.Top);
             var entries = (IList)typeof(MenuScreen)
                 .GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
@@ -45,13 +34,13 @@ namespace DSolitaire.Tests
         [Fact]
         public void TapOnDominoOpensTheDominoGame()
         {
-            Assert.IsType<DominoScreen>(Open(new Vector2(450, 110)));
+            Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton));
         }
 
         [Fact]
         public void OptionsSetSoundAndLevelAndBackClosesThem()
         {
-            Assert.IsType<OptionsScreen>(Open(new Vector2(700, 110)));
+            Assert.IsType<OptionsScreen>(fixture.FromMenu(GameFixture.OptionsButton));
             try
             {
                 fixture.Tap(new Vector2(120, 175));
@@ -61,7 +50,7 @@ namespace DSolitaire.Tests
 
                 fixture.Back();
                 Assert.IsType<MainMenuScreen>(fixture.Top);
-                var game = Assert.IsType<DominoScreen>(Open(new Vector2(450, 110))).TheGame;
+                var game = Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton)).TheGame;
                 Assert.Equal(3, Field(Field(game, "_computer"), "_level"));
             }
             finally
@@ -74,7 +63,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void LevelBoxesStayOneChoice()
         {
-            var options = Open(new Vector2(700, 110));
+            var options = fixture.FromMenu(GameFixture.OptionsButton);
             bool[] Ticked() => new[] { "_easyCheckBox", "_intermediateCheckBox", "_expertCheckBox" }
                 .Select(name => ((CheckBox)Field(options, name)).Checked).ToArray();
             try
@@ -96,7 +85,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void HelpTabsChangeThePageAndCloseRemovesTheDialog()
         {
-            var help = Assert.IsType<InstructionsScreen>(Open(new Vector2(325, 305)));
+            var help = Assert.IsType<InstructionsScreen>(fixture.FromMenu(GameFixture.HelpButton));
             Assert.Equal((byte)0, Field(help, "_index"));
             fixture.Tap(new Vector2(370, 125));
             Assert.Equal(Resources.HelpDominoInstructions, Field(help, "_instructions"));
@@ -110,7 +99,7 @@ namespace DSolitaire.Tests
         [Fact]
         public void BackFromAGameShowsTheMenu()
         {
-            Assert.IsType<SolitaireScreen>(Open(new Vector2(200, 110)));
+            Assert.IsType<SolitaireScreen>(fixture.FromMenu(GameFixture.SolitaireButton));
             fixture.Back();
             Assert.IsType<MainMenuScreen>(fixture.Top);
         }

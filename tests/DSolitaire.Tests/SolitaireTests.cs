@@ -15,18 +15,10 @@ namespace DSolitaire.Tests
             this.fixture = fixture;
         }
 
-        internal static Domino Tile(BaseDominoGame game, int number1, int number2) =>
-            game.Dominoes.Concat(game.PlayerDominoes).Concat(game.Board)
-                .First(d => d.Number1 == number1 && d.Number2 == number2);
+        static Domino Tile(BaseDominoGame game, int number1, int number2) => GameFixture.Tile(game, number1, number2);
 
-        SolitaireGame NewGameFromMenu()
-        {
-            Solitaire.ShowMenu(fixture.Screens);
-            fixture.Frames();
-            fixture.Tap(new Vector2(200, 110));
-            fixture.Frames();
-            return Assert.IsType<SolitaireScreen>(fixture.Top).TheGame;
-        }
+        SolitaireGame NewGameFromMenu() =>
+            Assert.IsType<SolitaireScreen>(fixture.FromMenu(GameFixture.SolitaireButton)).TheGame;
 
         /// <summary>
         /// A started game with these five tiles in hand.
