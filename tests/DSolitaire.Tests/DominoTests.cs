@@ -54,8 +54,7 @@ namespace DSolitaire.Tests
         {
             var screen = Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton));
             var game = screen.TheGame;
-            for (int i = 0; i < 7; i++)
-                fixture.Tap(game.Dominoes[0].Bounds);
+            fixture.TakeTiles(game, 7);
             Assert.Equal(7, game.PlayerDominoes.Count);
             Assert.False(game.IsPlayerTurn);
 

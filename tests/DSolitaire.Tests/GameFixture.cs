@@ -79,6 +79,15 @@ namespace DSolitaire.Tests
         public void Tap(Rectangle bounds) => Tap(bounds.Center.ToVector2());
 
         /// <summary>
+        /// Taps the first boneyard tile, count times.
+        /// </summary>
+        internal void TakeTiles(BaseDominoGame game, int count)
+        {
+            for (int i = 0; i < count; i++)
+                Tap(game.Dominoes[0].Bounds);
+        }
+
+        /// <summary>
         /// Drags from the middle of the rectangle to the point and lets go.
         /// </summary>
         public void Drag(Rectangle from, Vector2 to)

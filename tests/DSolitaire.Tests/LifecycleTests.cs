@@ -53,8 +53,7 @@ namespace DSolitaire.Tests
         {
             var screen = Assert.IsType<SolitaireScreen>(fixture.FromMenu(GameFixture.SolitaireButton));
             var game = screen.TheGame;
-            for (int i = 0; i < 5; i++)
-                fixture.Tap(game.Dominoes[0].Bounds);
+            fixture.TakeTiles(game, 5);
             fixture.Drag(game.PlayerDominoes[0].Bounds, new Vector2(200, 150));
             screen.Update(new GameTime(TimeSpan.FromSeconds(10), TimeSpan.Zero), false, false);
             screen.Update(new GameTime(TimeSpan.FromSeconds(52), TimeSpan.Zero), false, false);
@@ -75,8 +74,7 @@ namespace DSolitaire.Tests
         {
             var screen = Assert.IsType<DominoScreen>(fixture.FromMenu(GameFixture.DominoButton));
             var game = screen.TheGame;
-            for (int i = 0; i < 7; i++)
-                fixture.Tap(game.Dominoes[0].Bounds);
+            fixture.TakeTiles(game, 7);
 
             // Suspending completes the computer's opening, which the screen was still showing.
             phone.RaiseDeactivated();

@@ -36,8 +36,7 @@ namespace DSolitaire.Tests
         public void TakeFiveThenPlayATileFromTheHand()
         {
             var game = NewGameFromMenu();
-            for (int i = 0; i < 5; i++)
-                fixture.Tap(game.Dominoes[0].Bounds);
+            fixture.TakeTiles(game, 5);
             Assert.True(game.Started);
             Assert.Equal(23, game.Dominoes.Count);
 
@@ -53,8 +52,7 @@ namespace DSolitaire.Tests
         public void DroppingAHandTileOnAnotherReordersTheHand()
         {
             var game = NewGameFromMenu();
-            for (int i = 0; i < 5; i++)
-                fixture.Tap(game.Dominoes[0].Bounds);
+            fixture.TakeTiles(game, 5);
             var hand = game.PlayerDominoes.ToArray();
 
             fixture.Drag(hand[0].Bounds, hand[3].Bounds.Center.ToVector2());
