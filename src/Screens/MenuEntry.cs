@@ -27,7 +27,7 @@ namespace DSolitaire.Screens
         /// </summary>
         public Rectangle Bounds
         {
-            get { return new Rectangle((int)Position.X, (int)Position.Y, ButtonTexture.Width, ButtonTexture.Height); }
+            get { return Helper.GetRectangle(ButtonTexture, Position); }
         }
 
         public event EventHandler<PlayerIndexEventArgs> Selected;
