@@ -33,8 +33,8 @@ namespace DSolitaire.Screens
         /// </summary>
         void LoadInstructions()
         {
-            if (_index == 0) _instructions = Resources.HelpInstructions;
-            else if (_index == 1) _instructions = Resources.HelpDominoInstructions;
+            if (_index == 0) _instructions = Resources.HelpDominoInstructions;
+            else if (_index == 1) _instructions = Resources.HelpInstructions;
         }
 
         public override void Draw(GameTime gameTime)

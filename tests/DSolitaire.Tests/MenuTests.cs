@@ -87,8 +87,9 @@ namespace DSolitaire.Tests
         {
             var help = Assert.IsType<InstructionsScreen>(fixture.FromMenu(GameFixture.HelpButton));
             Assert.Equal((byte)0, Field(help, "_index"));
-            fixture.Tap(new Vector2(370, 125));
             Assert.Equal(Resources.HelpDominoInstructions, Field(help, "_instructions"));
+            fixture.Tap(new Vector2(370, 125));
+            Assert.Equal(Resources.HelpInstructions, Field(help, "_instructions"));
             fixture.Tap(new Vector2(570, 125));
             Assert.Equal((byte)2, Field(help, "_index"));
 
