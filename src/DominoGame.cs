@@ -285,7 +285,7 @@ namespace DSolitaire
         {
             // Only an accepted play flips the turn. After the player's tile, an empty hand wins
             // the game; otherwise the computer replies at once, inside this call. After the
-            // computer's tile, the player may be forced to pass.
+            // computer's tile, the player may be forced to pass, unless that tile was its last.
             bool retValue = base.Shot(domino, left);
             if (retValue)
             {
@@ -297,7 +297,7 @@ namespace DSolitaire
                     else
                         ComputerPlay();
                 }
-                else
+                else if (ComputerDominoes.Count > 0)
                     VerifyUserPass();
             }
 
@@ -441,7 +441,7 @@ namespace DSolitaire
                     while (_dominoes.Count > 0)
                     {
                         var domino = _dominoes[0];
-                        dominoesRemoved.Add(domino);
+                        dominoesRemoved.Insert(0, domino);
                         _dominoes.RemoveAt(0);
                         _computerDominoes.Add(domino);
 
@@ -453,8 +453,8 @@ namespace DSolitaire
                     if (!atLeastOne)
                         result = EvalBoard();
 
-                    // The drawn tiles are taken back out of the hand and returned to the boneyard
-                    // copy.
+                    // The drawn tiles, last drawn first, are taken back out of the hand and returned
+                    // to the front of the boneyard copy, so its order is as before.
                     foreach (var domino in dominoesRemoved)
                     {
                         _dominoes.Insert(0, domino);
@@ -533,7 +533,7 @@ namespace DSolitaire
                     while (_dominoes.Count > 0)
                     {
                         var domino = _dominoes[0];
-                        dominoesRemoved.Add(domino);
+                        dominoesRemoved.Insert(0, domino);
                         _dominoes.RemoveAt(0);
                         _playerDominoes.Add(domino);
 
