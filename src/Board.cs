@@ -173,9 +173,8 @@ namespace DSolitaire
                         break;
                     case Direction.Up:
                         domino.IsHorizontal = domino.IsMule;
-                        // Subtracting VerticalSize minus the padding moves up one tile less the
-                        // gap.
-                        y -= domino.VerticalSize - DSolitaire.Board.PaddingInBoard;
+                        // Subtracting VerticalSize plus the padding moves up one tile and the gap.
+                        y -= domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
                             domino.Angle = domino.IsInverted ? 0 : MathHelper.Pi;
@@ -330,7 +329,7 @@ namespace DSolitaire
                         break;
                     case Direction.Up:
                         domino.IsHorizontal = domino.IsMule;
-                        y -= domino.VerticalSize - DSolitaire.Board.PaddingInBoard;
+                        y -= domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
                             domino.Angle = domino.IsInverted ? MathHelper.Pi : 0;
