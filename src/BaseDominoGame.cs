@@ -312,7 +312,7 @@ namespace DSolitaire
             int n = dominoes.Length;
             for (int i = 0; i < n; i++)
             {
-                int r = rnd.Next(n);
+                int r = rnd.Next(i, n);
                 T tmp = dominoes[r];
                 dominoes[r] = dominoes[i];
                 dominoes[i] = tmp;
