@@ -558,8 +558,11 @@ namespace DSolitaire.Screens
 			object[] state = (object[])data;
 			game.SetState(state[0]);
 			_seconds = (long)state[1];
-			// Forces Update to rebase the timer on the restored seconds.
+			// Forces Update to rebase the timer on the restored seconds. Update rebuilds the text
+			// only when the seconds change, so the restored value is shown from here.
 			_intialTotalSeconds = 0;
+			this._text2 = _seconds.ToString();
+			this._text2Pos = new Vector2(200 - this.ScreenManager.TitleFont.MeasureString(_text2).X, 404);
 			UpdateUserCount();
 			UpdateInstructions();
 		}
