@@ -56,25 +56,25 @@ namespace DSolitaire
                 Domino domino = board[i];
                 
                 // Per-tile offset that lines a turned tile up with the track; reset on each pass.
-                int mid2 = 0;
+                int offset = 0;
                 switch (dir)
                 {
                     case Direction.Left:
-                        mid2 = 0;
+                        offset = 0;
                         domino.IsHorizontal = !domino.IsMule;
                         // On this leg x moves before placing, so the tile's position is its left
                         // edge.
-                        x -= domino.HorizontalSize + DSolitaire.Board.PaddingInBoard;
+                        x -= domino.HorizontalSize + PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
                             domino.Angle = domino.IsInverted ? MathHelper.Pi : 0;
                         }
                         else
                         {
-                            mid2 = midHorizontal;
+                            offset = midHorizontal;
                             domino.Angle = domino.IsInverted ? (MathHelper.PiOver2 * 3) : MathHelper.PiOver2;
                         }
-                        domino.Position = new Vector2(x, y + mid2);
+                        domino.Position = new Vector2(x, y + offset);
                         // The turn only happens once x has reached 100 or less and another tile
                         // follows.
                         if (x > 100 || i <= 0)
@@ -91,7 +91,7 @@ namespace DSolitaire
                         // one instead of below it.
                         if (!next.IsMule && x > 75)
                         {
-                            x -= domino.Width + DSolitaire.Board.PaddingInBoard;
+                            x -= domino.Width + PaddingInBoard;
                             y += midHorizontal;
                             if (domino.IsMule)
                             {
@@ -100,11 +100,11 @@ namespace DSolitaire
                             continue;
                         }
                         
-                        y += domino.VerticalSize + DSolitaire.Board.PaddingInBoard + mid2;
+                        y += domino.VerticalSize + PaddingInBoard + offset;
                         break;
 
                     case Direction.Down:
-                        mid2 = 0;
+                        offset = 0;
                         domino.IsHorizontal = domino.IsMule;
                         if (!domino.IsHorizontal)
                         {
@@ -112,13 +112,13 @@ namespace DSolitaire
                         }
                         else
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? (MathHelper.PiOver2 * 3) : MathHelper.PiOver2;
                         }
-                        domino.Position = new Vector2(x + mid2, y);
+                        domino.Position = new Vector2(x + offset, y);
                         // Downward leg: y moves after placing, so the tile's position is its top
                         // edge.
-                        y += domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
+                        y += domino.VerticalSize + PaddingInBoard;
                         // The downward leg runs until y reaches 260; a following mule is allowed
                         // until 285.
                         if (y < 260 || i <= 0)
@@ -135,22 +135,22 @@ namespace DSolitaire
                             continue;
                         }
                         y -= domino.Width;
-                        x += domino.HorizontalSize + DSolitaire.Board.PaddingInBoard + mid2;
+                        x += domino.HorizontalSize + PaddingInBoard + offset;
                         break;
                     case Direction.Right:
-                        mid2 = 0;
+                        offset = 0;
                         domino.IsHorizontal = !domino.IsMule;
                         if (!domino.IsHorizontal)
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? 0 : MathHelper.Pi;
                         }
                         else
                         {
                             domino.Angle = domino.IsInverted ? MathHelper.PiOver2 : (MathHelper.PiOver2 * 3);
                         }
-                        domino.Position = new Vector2(x, y + mid2);
-                        x += domino.HorizontalSize + DSolitaire.Board.PaddingInBoard;
+                        domino.Position = new Vector2(x, y + offset);
+                        x += domino.HorizontalSize + PaddingInBoard;
                         // The rightward leg turns up once x reaches 300, or 325 when the next tile
                         // is a mule.
                         if (x < 300 || i <= 0)
@@ -167,24 +167,24 @@ namespace DSolitaire
                         }
                         else
                         {
-                            y += mid2;
+                            y += offset;
                             x -= domino.Width;
                         }
                         break;
                     case Direction.Up:
                         domino.IsHorizontal = domino.IsMule;
                         // Subtracting VerticalSize plus the padding moves up one tile and the gap.
-                        y -= domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
+                        y -= domino.VerticalSize + PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
                             domino.Angle = domino.IsInverted ? 0 : MathHelper.Pi;
                         }
                         else
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? MathHelper.PiOver2 : (MathHelper.PiOver2 * 3);
                         }
-                        domino.Position = new Vector2(x + mid2, y);
+                        domino.Position = new Vector2(x + offset, y);
                         // The upward leg turns left again once y falls below 200, or below 185
                         // when the next tile is a mule.
                         if (y < 200 && i > 0)
@@ -202,7 +202,7 @@ namespace DSolitaire
                                 else
                                 {
                                     y -= midHorizontal;
-                                    x += mid2;
+                                    x += offset;
                                 }
                             }
                         }
@@ -226,11 +226,11 @@ namespace DSolitaire
             {
                 Domino domino = board[i];
               
-                int mid2 = 0;
+                int offset = 0;
                 switch (dir)
                 {
                     case Direction.Right:
-                        mid2 = 0;
+                        offset = 0;
                         domino.IsHorizontal = !domino.IsMule;
                         if (!domino.IsHorizontal)
                         {
@@ -238,11 +238,11 @@ namespace DSolitaire
                         }
                         else
                         {
-                            mid2 = midHorizontal;
+                            offset = midHorizontal;
                             domino.Angle = domino.IsInverted ? (MathHelper.PiOver2 * 3) : MathHelper.PiOver2;
                         }
-                        domino.Position = new Vector2(x, y + mid2);
-                        x += domino.HorizontalSize + DSolitaire.Board.PaddingInBoard;
+                        domino.Position = new Vector2(x, y + offset);
+                        x += domino.HorizontalSize + PaddingInBoard;
                         // Turn only when x has passed 700 and another tile follows; a following
                         // mule fits until 730.
                         if (x <= 700 || i >= board.Count-1)
@@ -260,11 +260,11 @@ namespace DSolitaire
                             continue;
                         }
                         x -= domino.Width;
-                        y += domino.VerticalSize + DSolitaire.Board.PaddingInBoard + mid2; 
+                        y += domino.VerticalSize + PaddingInBoard + offset; 
                         break;
 
                     case Direction.Down:
-                        mid2 = 0 ;
+                        offset = 0 ;
                         domino.IsHorizontal = domino.IsMule;
                         if (!domino.IsHorizontal)
                         {
@@ -272,11 +272,11 @@ namespace DSolitaire
                         }
                         else
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? (MathHelper.PiOver2 * 3) : MathHelper.PiOver2;
                         }
-                        domino.Position = new Vector2(x + mid2, y);
-                        y += domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
+                        domino.Position = new Vector2(x + offset, y);
+                        y += domino.VerticalSize + PaddingInBoard;
                         if (y < 260 || i >= board.Count - 1)
                             break;
                         Domino next2 = board[i + 1];
@@ -292,25 +292,25 @@ namespace DSolitaire
                             x += next2.Width;
                             continue;
                         }
-                        x += mid2;
+                        x += offset;
                         y -= domino.Width;
                         break;
                     case Direction.Left:
-                        mid2 = 0;
+                        offset = 0;
                         domino.IsHorizontal = !domino.IsMule;
                         // Leftward leg: x moves before placing, so the position is the tile's left
                         // edge.
-                        x -= domino.HorizontalSize + DSolitaire.Board.PaddingInBoard;
+                        x -= domino.HorizontalSize + PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? 0 : MathHelper.Pi;
                         }
                         else
                         {
                             domino.Angle = domino.IsInverted ? MathHelper.PiOver2 : (MathHelper.PiOver2 * 3);
                         }
-                        domino.Position = new Vector2(x, y + mid2);
+                        domino.Position = new Vector2(x, y + offset);
                         if (x > 500 || i >= board.Count - 1)
                             break;
                         Domino next3 = board[i + 1];
@@ -325,21 +325,21 @@ namespace DSolitaire
                             y += domino.Width;
                         }
                         else
-                            y += mid2;
+                            y += offset;
                         break;
                     case Direction.Up:
                         domino.IsHorizontal = domino.IsMule;
-                        y -= domino.VerticalSize + DSolitaire.Board.PaddingInBoard;
+                        y -= domino.VerticalSize + PaddingInBoard;
                         if (!domino.IsHorizontal)
                         {
                             domino.Angle = domino.IsInverted ? MathHelper.Pi : 0;
                         }
                         else
                         {
-                            mid2 = -midHorizontal;
+                            offset = -midHorizontal;
                             domino.Angle = domino.IsInverted ? (MathHelper.PiOver2 * 3) : MathHelper.PiOver2;
                         }
-                        domino.Position = new Vector2(x + mid2, y);
+                        domino.Position = new Vector2(x + offset, y);
                         // Upward leg ends below y 200, or below 185 before a mule; then the track
                         // heads right again.
                         if (y < 200 && i < board.Count - 1)
@@ -353,7 +353,7 @@ namespace DSolitaire
                                     y -= domino.Width;
                                 }
                                 else{
-                                    x += domino.Width + mid2;
+                                    x += domino.Width + offset;
                                     y -= midHorizontal;
                                 }
                             }
