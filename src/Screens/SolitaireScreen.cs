@@ -11,8 +11,8 @@ namespace DSolitaire.Screens
 	class SolitaireScreen : GameScreen
 	{
 		long _seconds;
-		string _text1 = "";
-		string _text2 = "";
+		string _dominoesLeftText = "";
+		string _secondsText = "";
 		bool _showInstructions;
 		string _instructions;
 
@@ -22,10 +22,10 @@ namespace DSolitaire.Screens
 		Vector2 _draggingPieceOriginalPosition;
 		bool _showingOver;
 		Texture2D _ticker;
-		Vector2 _tickerPos;
-		Vector2 _tickerTextPos;
-		Vector2 _text2Pos;
-		Vector2 _text2BoxPos;
+		Vector2 _dominoesLeftBoxPos;
+		Vector2 _dominoesLeftTextPos;
+		Vector2 _secondsTextPos;
+		Vector2 _secondsBoxPos;
 		int _dominoRows;
 		SolitaireGame game;
 		Board _board;
@@ -83,10 +83,10 @@ namespace DSolitaire.Screens
 
 				if (game.Started)
 				{
-					spriteBatch.Draw(_ticker, _tickerPos, Color.White);
-					spriteBatch.DrawString(this.ScreenManager.TitleFont, _text1, _tickerTextPos, Color.White);
-					spriteBatch.Draw(_ticker, _text2BoxPos, Color.White);
-					spriteBatch.DrawString(this.ScreenManager.TitleFont, _text2, _text2Pos, Color.White);
+					spriteBatch.Draw(_ticker, _dominoesLeftBoxPos, Color.White);
+					spriteBatch.DrawString(this.ScreenManager.TitleFont, _dominoesLeftText, _dominoesLeftTextPos, Color.White);
+					spriteBatch.Draw(_ticker, _secondsBoxPos, Color.White);
+					spriteBatch.DrawString(this.ScreenManager.TitleFont, _secondsText, _secondsTextPos, Color.White);
 				}
 
 				spriteBatch.End();
@@ -213,40 +213,40 @@ namespace DSolitaire.Screens
 					{
 						if (!game.IsOver)
 						{
-							Domino p1 = _draggingPiece;
+							Domino piece = _draggingPiece;
 
 							bool moveMade = false;
-							if (p1 != null)
+							if (piece != null)
 							{
-								Rectangle draggingRectangle = new Rectangle((int)p1.Position.X, (int)p1.Position.Y, p1.Width, p1.Height);
+								Rectangle draggingRectangle = new Rectangle((int)piece.Position.X, (int)piece.Position.Y, piece.Width, piece.Height);
 								bool inUserBoard = userBoardBounds.Intersects(draggingRectangle);
-								if (p1.IsInBoneyard)
+								if (piece.IsInBoneyard)
 								{
 									if (inUserBoard)
 									{
-										moveMade = game.Took(p1);
+										moveMade = game.Took(piece);
 									}
 								}
 								else if (!inUserBoard)
 								{
 									// The tile's centre picks the end of the line: left of the
 									// screen middle plays to the left end.
-									var toLeft = p1.Position.X + (p1.Width / 2) <
+									var toLeft = piece.Position.X + (piece.Width / 2) <
 													this.ScreenManager.GraphicsDevice.Viewport.Width / 2;
 
-									moveMade = game.Shot(p1, toLeft);
+									moveMade = game.Shot(piece, toLeft);
 								}
 								else
 								{
 									//Reordering
-									moveMade = UserBoardAllowReorder(p1, draggingRectangle);
+									moveMade = UserBoardAllowReorder(piece, draggingRectangle);
 								}
 
 								// A rejected take, play or reorder snaps the tile back to where
 								// the drag began.
 								if (!moveMade)
 								{
-									p1.Position = _draggingPieceOriginalPosition;
+									piece.Position = _draggingPieceOriginalPosition;
 								}
 
 								_draggingPiece = null;
@@ -348,8 +348,8 @@ namespace DSolitaire.Screens
 				this.userBoard.Height);
 
 			this._ticker = ScreenManager.Game.Content.Load<Texture2D>("Textures/Ticker");
-			this._tickerPos = new Vector2(40, 400);
-			this._text2BoxPos = new Vector2(140, 400);
+			this._dominoesLeftBoxPos = new Vector2(40, 400);
+			this._secondsBoxPos = new Vector2(140, 400);
 
 			InitializeDominoes();
 			UpdateInstructions();
@@ -375,8 +375,8 @@ namespace DSolitaire.Screens
 		{
 			// Shows tiles not yet on the line of play, right-aligned to x = 100 by subtracting the
 			// measured width. The timer text does the same at x = 200.
-			this._text1 = (28 - game.Board.Count).ToString();
-			this._tickerTextPos = new Vector2(100 - this.ScreenManager.TitleFont.MeasureString(_text1).X, 404);
+			this._dominoesLeftText = (28 - game.Board.Count).ToString();
+			this._dominoesLeftTextPos = new Vector2(100 - this.ScreenManager.TitleFont.MeasureString(_dominoesLeftText).X, 404);
 		}
 
 		private void OnUserTookDomino(object sender, EventArgs e)
@@ -443,8 +443,8 @@ namespace DSolitaire.Screens
 				if (this._seconds != newSeconds)
 				{
 					this._seconds = newSeconds;
-					this._text2 = _seconds.ToString();
-					this._text2Pos = new Vector2(200 - this.ScreenManager.TitleFont.MeasureString(_text2).X, 404);
+					this._secondsText = _seconds.ToString();
+					this._secondsTextPos = new Vector2(200 - this.ScreenManager.TitleFont.MeasureString(_secondsText).X, 404);
 				}
 			}
 
@@ -561,8 +561,8 @@ namespace DSolitaire.Screens
 			// Forces Update to rebase the timer on the restored seconds. Update rebuilds the text
 			// only when the seconds change, so the restored value is shown from here.
 			_intialTotalSeconds = 0;
-			this._text2 = _seconds.ToString();
-			this._text2Pos = new Vector2(200 - this.ScreenManager.TitleFont.MeasureString(_text2).X, 404);
+			this._secondsText = _seconds.ToString();
+			this._secondsTextPos = new Vector2(200 - this.ScreenManager.TitleFont.MeasureString(_secondsText).X, 404);
 			UpdateUserCount();
 			UpdateInstructions();
 		}
