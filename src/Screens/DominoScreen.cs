@@ -45,7 +45,6 @@ namespace DSolitaire.Screens
         }
         public override void Draw(GameTime gameTime)
         {
-            #region
             try
             {
                 SpriteBatch sb = ScreenManager.SpriteBatch;
@@ -87,7 +86,6 @@ namespace DSolitaire.Screens
             catch (Exception)
             {
             }
-            #endregion
         }
 
         private Domino GetDominoAt(Vector2 location)
@@ -366,13 +364,13 @@ namespace DSolitaire.Screens
             _showingOver = true;
             int computerPoints = DominoGame.AddDots(game.ComputerDominoes);
             int userPoints = DominoGame.AddDots(game.PlayerDominoes);
-            bool userWins = game.ComputerDominoes.Count == 0 || userPoints > computerPoints;
+            bool computerWins = game.ComputerDominoes.Count == 0 || userPoints > computerPoints;
             string title;
             string message = string.Format(Resources.GameOverTotalTime, _seconds) + "\n" +
                 string.Format(Resources.GameOvertTotalDominoesPlayed,game.Board.Count) + 
                 string.Format(Resources.GameOverDominoStats, game.ComputerDominoes.Count, computerPoints,
                                            game.PlayerDominoes.Count, userPoints);
-            if (userWins)
+            if (computerWins)
             {
                 title = Resources.GameOver;
             }
@@ -527,19 +525,19 @@ namespace DSolitaire.Screens
             {
                 return;
             }
-            int pieceWitdh = game.ComputerDominoes[0].Width;
+            int pieceWidth = game.ComputerDominoes[0].Width;
 
             int viewportWidth = ScreenManager.GraphicsDevice.Viewport.Width;
 
             // Tiles overlap by 20 pixels and are packed against the board's right edge, but never
             // start left of the screen centre plus 12.
-            int startLeft = Math.Max((viewportWidth / 2) + 12, userBoardBounds.Right - pieceWitdh - 12 - (game.ComputerDominoes.Count *  (pieceWitdh + -20)));
+            int startLeft = Math.Max((viewportWidth / 2) + 12, userBoardBounds.Right - pieceWidth - 12 - (game.ComputerDominoes.Count *  (pieceWidth - 20)));
 
             for (int i = 0; i < game.ComputerDominoes.Count; i++)
             {
                 Domino domino = game.ComputerDominoes[i];
                 domino.Position = new Vector2(startLeft, userBoardBounds.Y + 10);
-                startLeft += (pieceWitdh + -20);
+                startLeft += (pieceWidth - 20);
             }
 
         }
@@ -558,8 +556,8 @@ namespace DSolitaire.Screens
             // counts keep their last positions.
             if (rowDivisor % 3 == 2)
             {
-                int datableHeight = this.ScreenManager.GraphicsDevice.Viewport.Width / 2;
-                int pieceWidth = Math.Min(datableHeight / (rowDivisor), game.Dominoes[0].Width - 30);
+                int areaWidth = this.ScreenManager.GraphicsDevice.Viewport.Width / 2;
+                int pieceWidth = Math.Min(areaWidth / (rowDivisor), game.Dominoes[0].Width - 30);
                 int startTop = this.userBoardBounds.Y / 2 -25;
                 int startLeft = (this.ScreenManager.GraphicsDevice.Viewport.Width - (game.Dominoes.Count * pieceWidth)) / 2;
                 for (int i = 0; i < game.Dominoes.Count; i++)
