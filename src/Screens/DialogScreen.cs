@@ -7,9 +7,10 @@ namespace DSolitaire.Screens
     class DialogScreen : PopupScreen
     {
         /// <summary>
-        /// This position is separate from the base Position. It stays zero until the first Update.
+        /// Where the title is drawn, apart from the base Position. It stays zero until the first
+        /// Update.
         /// </summary>
-        Vector2 position;
+        Vector2 _titlePosition;
         string _title;
 
         public DialogScreen(string title)
@@ -20,10 +21,9 @@ namespace DSolitaire.Screens
 
         protected virtual Rectangle GetCloseButtonBounds()
         {
-            var position = Position;
             // The close area is 90x65, set 590 pixels right of the dialog's corner along the top
             // edge.
-            return new Rectangle((int)position.X + 590, (int)position.Y + 0, 90, 65);
+            return new Rectangle((int)Position.X + 590, (int)Position.Y, 90, 65);
         }
 
         public Vector2 ContentPosition
@@ -37,10 +37,10 @@ namespace DSolitaire.Screens
             base.Draw(gameTime);
 
             // The title is skipped until Update has placed it.
-            if (position.X != 0)
+            if (_titlePosition.X != 0)
             {
                 ScreenManager.SpriteBatch.Begin();
-                ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, _title, position, Color.White);
+                ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, _title, _titlePosition, Color.White);
                 ScreenManager.SpriteBatch.End();
             }
         }
@@ -50,7 +50,7 @@ namespace DSolitaire.Screens
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
             // The title sits 30 pixels right of the dialog's corner and 20 below it.
-            position = new Vector2(Position.X + 30, Position.Y + 20);
+            _titlePosition = new Vector2(Position.X + 30, Position.Y + 20);
         }
     }
 }
