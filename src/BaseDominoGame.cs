@@ -7,7 +7,7 @@ namespace DSolitaire
 {
     internal abstract class BaseDominoGame
     {
-        System.Random rnd = new Random();
+        Random rnd = new Random();
 
         private const Byte DominoCount = 28;
         private const Byte PlayerDominoCount = 5;
@@ -99,7 +99,7 @@ namespace DSolitaire
             return can;
         }
 
-        internal static bool CanShootLeft(System.Collections.Generic.List<Domino> Board, Domino domino, out bool isInverted)
+        internal static bool CanShootLeft(List<Domino> Board, Domino domino, out bool isInverted)
         {
             isInverted = false;
 
@@ -134,7 +134,7 @@ namespace DSolitaire
         /// end 4, tile (2,4) matches Number2, is inverted, and the right end becomes 2. A double
         /// matches Number1 first and stays unflipped.
         /// </summary>
-        internal static bool CanShootRight(System.Collections.Generic.List<Domino> Board, Domino domino, out bool isInverted)
+        internal static bool CanShootRight(List<Domino> Board, Domino domino, out bool isInverted)
         {
             isInverted = false;
 

@@ -16,7 +16,7 @@ namespace DSolitaire
         public const float Degrees0 = 0f;
         public const float Degrees90 = MathHelper.PiOver2;
         public const float Degrees180 = MathHelper.Pi;
-        public const float Degrees270 = 4.712389f;
+        public const float Degrees270 = MathHelper.PiOver2 * 3;
 
         private static Texture2D Background;
         private static Texture2D _dominoes;

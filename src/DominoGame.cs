@@ -651,8 +651,7 @@ namespace DSolitaire
                     {
                         // ShootIfPossible picks the end again, left first, so the end used may
                         // differ from the one the search scored.
-                        bool result = ShootIfPossible(dominoToPlay);
-                        return result;
+                        return ShootIfPossible(dominoToPlay);
                     }
                     else
                         return SimplestShot();

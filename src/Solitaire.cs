@@ -65,18 +65,18 @@ namespace DSolitaire
         {
             // The settings file holds two lines: the mute flag first, then the level. The reads
             // here must follow the same order as SavePersistentState.
-            using (IsolatedStorageFile userStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                if (userStoreForApplication.FileExists(SettingsFile))
+                if (storage.FileExists(SettingsFile))
                 {
-                    using (IsolatedStorageFileStream isolatedStorageFileStream = userStoreForApplication.OpenFile(SettingsFile, FileMode.Open))
+                    using (IsolatedStorageFileStream file = storage.OpenFile(SettingsFile, FileMode.Open))
                     {
-                        using (StreamReader stream = new StreamReader(isolatedStorageFileStream))
+                        using (StreamReader reader = new StreamReader(file))
                         {
                             // A missing or malformed line makes Parse throw, and nothing here
                             // catches it.
-                            AudioManager.Mute = bool.Parse(stream.ReadLine());
-                            Solitaire._level = int.Parse(stream.ReadLine());
+                            AudioManager.Mute = bool.Parse(reader.ReadLine());
+                            Solitaire._level = int.Parse(reader.ReadLine());
                         }
                     }
                 }
@@ -175,16 +175,16 @@ namespace DSolitaire
 
         private void SavePersistentState()
         {
-            using (IsolatedStorageFile userStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 // CreateFile overwrites an existing file, so each save replaces both settings
                 // lines.
-                using (IsolatedStorageFileStream isolatedStorageFileStream = userStoreForApplication.CreateFile(SettingsFile))
+                using (IsolatedStorageFileStream file = storage.CreateFile(SettingsFile))
                 {
-                    using (StreamWriter stream = new StreamWriter(isolatedStorageFileStream))
+                    using (StreamWriter writer = new StreamWriter(file))
                     {
-                        stream.WriteLine(AudioManager.Mute);
-                        stream.WriteLine(Solitaire._level);
+                        writer.WriteLine(AudioManager.Mute);
+                        writer.WriteLine(Solitaire._level);
                     }
                 }
             }
